@@ -111,8 +111,8 @@ namespace XNA_First_Game.Tests
             var left = play.Blocks.Single(b => b.row == 4 && b.column == 4);
             var right = play.Blocks.Single(b => b.row == 4 && b.column == 5);
 
-            // the ball rises under both blocks at once and reaches their bottom edge
-            play.Set("ballPos", new Vector2(294, 154));
+            // the ball rises to the bottom edge of both blocks, at the corner of the left one
+            play.Set("ballPos", new Vector2(304, 154));
             play.Frames(1);
             Assert.Same(play.Get<Texture2D>("damagedBlock"), left.block);
             Assert.Equal(1, left.hits);
@@ -121,7 +121,7 @@ namespace XNA_First_Game.Tests
             Assert.False(play.Get<bool>("movingUp"));
             Assert.Equal(Damaged, play.Pixel(255, 135));
 
-            play.Set("ballPos", new Vector2(294, 154));
+            play.Set("ballPos", new Vector2(304, 154));
             play.Set("movingUp", true);
             play.Frames(1);
             Assert.False(left.active);
