@@ -188,7 +188,7 @@ namespace XNA_First_Game.Tests
         });
 
         [Fact]
-        public void EscapeEndsTheGameAndUnloadingDisposesTheClearedBlocksTextures() => Play.OnGameThread(() =>
+        public void EscapeOrBackEndsTheGameAndUnloadingDisposesTheClearedBlocksTextures() => Play.OnGameThread(() =>
         {
             var play = Play.Launched();
             var cleared = play.Blocks[0];
@@ -196,8 +196,13 @@ namespace XNA_First_Game.Tests
             cleared.active = false;
 
             play.Frames(1, Keys.Escape);
-            var platform = typeof(Game).GetField("Platform", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(play.Game);
-            Assert.True((int)platform.GetType().GetField("_isExiting", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(platform) > 0);
+            Assert.True(play.Exiting);
+
+            var padded = Play.Launched();
+            Play.GamePadBack(true);
+            padded.Frames(1);
+            Play.GamePadBack(false);
+            Assert.True(padded.Exiting);
 
             // Program's Run ends its loop on the exit already asked for, then unloads.
             play.Game.Run();

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -25,6 +26,9 @@ namespace XNA_First_Game.Tests
             // GL and MonoGame's graphics belong to the thread that first used them, so every
             // game of the run lives on this one thread.
             new Thread(() => { foreach (var work in gameThreadWork.GetConsumingEnumerable()) work(); }) { IsBackground = true }.Start();
+            // The virtual game pad below goes to the very SDL library that MonoGame loaded.
+            var sdl = (IntPtr)typeof(Game).Assembly.GetType("Sdl").GetField("NativeLibrary").GetValue(null);
+            NativeLibrary.SetDllImportResolver(typeof(Play).Assembly, (name, assembly, path) => sdl);
         }
 
         /// <summary>Runs a test's body on the game thread and gives back what it threw.</summary>
@@ -75,6 +79,40 @@ namespace XNA_First_Game.Tests
             for (int i = 0; i < count; i++)
                 Game.RunOneFrame();
             held.Clear();
+        }
+
+        // SDL's virtual joystick (type 1 is a game controller; its button 4 is Back).
+        [DllImport("SDL2")]
+        static extern int SDL_JoystickAttachVirtual(int type, int naxes, int nbuttons, int nhats);
+        [DllImport("SDL2")]
+        static extern IntPtr SDL_JoystickOpen(int index);
+        [DllImport("SDL2")]
+        static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+        [DllImport("SDL2")]
+        static extern void SDL_JoystickUpdate();
+
+        static int virtualPad = -1;
+
+        /// <summary>Presses or releases Back on a virtual game pad, plugged in the first time.</summary>
+        public static void GamePadBack(bool pressed)
+        {
+            if (virtualPad < 0)
+            {
+                virtualPad = SDL_JoystickAttachVirtual(1, 6, 15, 0);
+                typeof(GamePad).GetMethod("AddDevice", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { virtualPad });
+            }
+            SDL_JoystickSetVirtualButton(SDL_JoystickOpen(virtualPad), 4, (byte)(pressed ? 1 : 0));
+            SDL_JoystickUpdate();
+        }
+
+        /// <summary>Whether the game has asked its platform to end the run loop.</summary>
+        public bool Exiting
+        {
+            get
+            {
+                var platform = typeof(Game).GetField("Platform", Private).GetValue(Game);
+                return (int)platform.GetType().GetField("_isExiting", Private).GetValue(platform) > 0;
+            }
         }
 
         public T Get<T>(string field) => (T)typeof(Game1).GetField(field, Private).GetValue(Game);
