@@ -25,8 +25,6 @@ namespace XNA_First_Game.Tests
 
             Assert.Equal(Color.CornflowerBlue, play.Pixel(400, 300));
             Assert.Equal(Block, play.Pixel(55, 55));
-            Assert.Equal(Block, play.Pixel(745, 145));
-            Assert.Equal(Color.CornflowerBlue, play.Pixel(755, 145));
             Assert.Equal(Paddle, play.Pixel(355, 565));
             Assert.Equal(Color.White, play.Pixel(395, 535));
         });

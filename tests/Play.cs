@@ -54,7 +54,10 @@ namespace XNA_First_Game.Tests
         public readonly Game1 Game = new Game1 { IsFixedTimeStep = false, InactiveSleepTime = TimeSpan.Zero };
         readonly Color[] frame = new Color[800 * 600];
 
-        /// <summary>Starts the game and runs its first frame.</summary>
+        /// <summary>
+        /// Starts the game and runs two frames with no key: the first is drawn while the window
+        /// still has its former size, the second at 800x600.
+        /// </summary>
         public Play()
         {
             keptGames.Add(Game);
