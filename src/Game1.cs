@@ -343,7 +343,7 @@ namespace XNA_First_Game
         {
             // will the ball hit the paddle
             //the paddle will be a rectangle with a red color.
-            if (ballPos.Y >= (rectangleRedPos.Y - ball.Height) && ballPos.X >= rectangleRedPos.X && ballPos.X <= (rectangleRedPos.X + rectangleRed.Width) && !movingUp && !firstRun)
+            if (ballPos.Y >= (rectangleRedPos.Y - ball.Height) && ballPos.Y < rectangleRedPos.Y && ballPos.X + ball.Width >= rectangleRedPos.X && ballPos.X <= (rectangleRedPos.X + rectangleRed.Width) && !movingUp && !firstRun)
             {
                 sound1.Play();
 
@@ -360,12 +360,12 @@ namespace XNA_First_Game
             foreach (var item in blockList)
             {
                 //move up
-                if (item.active && movingUp && !firstRun && ballPos.Y <= item.blockPos.Y + item.block.Height)
+                if (item.active && movingUp && !firstRun && ballPos.Y <= item.blockPos.Y + item.block.Height && ballPos.Y + ball.Height > item.blockPos.Y + item.block.Height)
                 {
                     if ((ballPos.X >= item.blockPos.X && ballPos.X <= item.blockPos.X + item.block.Width) || (ballPos.X + ball.Width >= item.blockPos.X && ballPos.X + ball.Width <= item.blockPos.X + item.block.Width))
                     {
                         // First hit swaps to the damaged texture and counts it; the second removes
-                        // the block. Every branch sends the ball downward and breaks, so at most
+                        // the block. Both send the ball downward, and every hit breaks, so at most
                         // one block is hit per frame.
                         if (item.hits == 0)
                         {
@@ -390,9 +390,9 @@ namespace XNA_First_Game
 
                 //move down
 
-                if (item.active && !movingUp && !firstRun && ballPos.Y + ball.Height == item.blockPos.Y)
+                if (item.active && !movingUp && !firstRun && ballPos.Y + ball.Height >= item.blockPos.Y && ballPos.Y < item.blockPos.Y)
                 {
-                    if ((ballPos.X >= item.blockPos.X && ballPos.X + ball.Width <= item.blockPos.X + item.block.Width) || (ballPos.X + ball.Width >= item.blockPos.X && ballPos.X + ball.Width <= item.blockPos.X + item.block.Width))
+                    if ((ballPos.X >= item.blockPos.X && ballPos.X <= item.blockPos.X + item.block.Width) || (ballPos.X + ball.Width >= item.blockPos.X && ballPos.X + ball.Width <= item.blockPos.X + item.block.Width))
                     {
 
 
@@ -400,7 +400,7 @@ namespace XNA_First_Game
                         {
                             sound1.Play();
                             item.block = damagedBlock;
-                            movingUp = false;
+                            movingUp = true;
                             item.hits += 1;
                             break;
                         }
@@ -408,7 +408,7 @@ namespace XNA_First_Game
                         else
                         {
                             sound2.Play();
-                            movingUp = false;
+                            movingUp = true;
                             item.active = false;
                             break;
                         }
@@ -419,7 +419,7 @@ namespace XNA_First_Game
 
 
                 //Left
-                if (item.active && !movingLeft && !firstRun && ballPos.X + ball.Width == item.blockPos.X)
+                if (item.active && !movingLeft && !firstRun && ballPos.X + ball.Width >= item.blockPos.X && ballPos.X < item.blockPos.X)
                 {
                     if ((ballPos.Y >= item.blockPos.Y && ballPos.Y <= item.blockPos.Y + item.block.Height) || (ballPos.Y + ball.Height >= item.blockPos.Y && ballPos.Y + ball.Height <= item.blockPos.Y + item.block.Height))
                     {
@@ -429,9 +429,10 @@ namespace XNA_First_Game
                         {
                             sound1.Play();
                             item.block = damagedBlock;
-                            // Side hits also set movingUp to false rather than flipping
-                            // movingLeft, so the ball keeps its horizontal direction.
+                            // Side hits turn the ball back from the side it struck and
+                            // also set movingUp to false.
                             movingUp = false;
+                            movingLeft = true;
                             item.hits += 1;
                             break;
                         }
@@ -440,6 +441,7 @@ namespace XNA_First_Game
                         {
                             sound2.Play();
                             movingUp = false;
+                            movingLeft = true;
                             item.active = false;
                             break;
                         }
@@ -450,7 +452,7 @@ namespace XNA_First_Game
 
                 //right
 
-                if (item.active && movingLeft && !firstRun && ballPos.X == item.blockPos.X + item.block.Width)
+                if (item.active && movingLeft && !firstRun && ballPos.X <= item.blockPos.X + item.block.Width && ballPos.X + ball.Width > item.blockPos.X + item.block.Width)
                 {
                     if ((ballPos.Y >= item.blockPos.Y && ballPos.Y <= item.blockPos.Y + item.block.Height) || (ballPos.Y + ball.Height >= item.blockPos.Y && ballPos.Y + ball.Height <= item.blockPos.Y + item.block.Height))
                     {
@@ -459,6 +461,7 @@ namespace XNA_First_Game
                             sound1.Play();
                             item.block = damagedBlock;
                             movingUp = false;
+                            movingLeft = false;
                             item.hits += 1;
                             break;
                         }
@@ -467,6 +470,7 @@ namespace XNA_First_Game
                         {
                             sound2.Play();
                             movingUp = false;
+                            movingLeft = false;
                             item.active = false;
                             break;
                         }

@@ -100,6 +100,16 @@ namespace XNA_First_Game.Tests
             Assert.True(play.Get<bool>("movingUp"));
             play.Frames(1);
             Assert.Equal(new Vector2(382, 526), play.Get<Vector2>("ballPos"));
+
+            // a ball over the paddle's left end turns up; one already below the paddle's top falls on
+            play.Set("ballPos", new Vector2(338, 526));
+            play.Set("movingUp", false);
+            play.Frames(1);
+            Assert.True(play.Get<bool>("movingUp"));
+            play.Set("ballPos", new Vector2(394, 552));
+            play.Set("movingUp", false);
+            play.Frames(1);
+            Assert.False(play.Get<bool>("movingUp"));
         });
 
         [Fact]
@@ -127,6 +137,27 @@ namespace XNA_First_Game.Tests
             Assert.False(play.Get<bool>("movingUp"));
             Assert.Equal(69, play.Blocks.Count(b => b.active));
             Assert.Equal(Color.CornflowerBlue, play.Pixel(255, 135));
+
+            // falling 2 px onto the last block, over its right end, the ball turns up and rises clear
+            var last = play.Blocks.Single(b => b.row == 0 && b.column == 13);
+            play.Set("ballPos", new Vector2(736, 28));
+            play.Set("movingLeft", false);
+            play.Frames(1);
+            Assert.Equal(1, last.hits);
+            Assert.True(play.Get<bool>("movingUp"));
+            play.Frames(1);
+            Assert.Equal(1, last.hits);
+
+            // 3 px into a block's left side, then its right side, the ball turns back each time
+            play.Set("ballPos", new Vector2(29, 46));
+            play.Set("movingUp", false);
+            play.Frames(1);
+            Assert.Equal(1, play.Blocks[0].hits);
+            Assert.True(play.Get<bool>("movingLeft"));
+            play.Set("ballPos", new Vector2(751, 46));
+            play.Frames(1);
+            Assert.False(last.active);
+            Assert.False(play.Get<bool>("movingLeft"));
         });
 
         [Fact]
