@@ -57,7 +57,7 @@ namespace XNA_First_Game
 
             // The block texture is loaded here rather than in LoadContent because its width is
             // needed to size the grid before LoadContent runs.
-            genericBlock = this.Content.Load<Texture2D>("Objects//GreenRectangleWithBevel");
+            genericBlock = this.Content.Load<Texture2D>("Objects/GreenRectangleWithBevel");
             rows = 5;
             padding = 100;
             //this represents the amount of columns needed to fill up the game window's width
@@ -93,19 +93,19 @@ namespace XNA_First_Game
             // It comes after the initialize function.
 
             spriteBatch = new SpriteBatch(GraphicsDevice);
-            rectangleRed = Content.Load<Texture2D>("Objects//RedRectangleWithBevel");
-            ball = Content.Load<Texture2D>("Objects//LargeGenericBall");
-            youLose = Content.Load<Texture2D>("Objects//YouLose");
-            youWin = Content.Load<Texture2D>("Objects//YouWin");
-            damagedBlock = Content.Load<Texture2D>("Objects//GreenRectangleWithDamage");
+            rectangleRed = Content.Load<Texture2D>("Objects/RedRectangleWithBevel");
+            ball = Content.Load<Texture2D>("Objects/LargeGenericBall");
+            youLose = Content.Load<Texture2D>("Objects/YouLose");
+            youWin = Content.Load<Texture2D>("Objects/YouWin");
+            damagedBlock = Content.Load<Texture2D>("Objects/GreenRectangleWithDamage");
 
-            Font1 = Content.Load<SpriteFont>("Fonts//Arial");
+            Font1 = Content.Load<SpriteFont>("Fonts/Arial");
 
-            blockSound = Content.Load<SoundEffect>("Sounds//WAV//BlockSound");
-            sound1 = Content.Load<SoundEffect>("Sounds//WAV//AltBlockSound1");
-            sound2 = Content.Load<SoundEffect>("Sounds//WAV//AltBlockSound2");
-            endGameSound = Content.Load<SoundEffect>("Sounds//WAV//EndGameSound");
-            backGroundMusic = Content.Load<SoundEffect>("Sounds//WAV//Music//8bitDetective");
+            blockSound = Content.Load<SoundEffect>("Sounds/WAV/BlockSound");
+            sound1 = Content.Load<SoundEffect>("Sounds/WAV/AltBlockSound1");
+            sound2 = Content.Load<SoundEffect>("Sounds/WAV/AltBlockSound2");
+            endGameSound = Content.Load<SoundEffect>("Sounds/WAV/EndGameSound");
+            backGroundMusic = Content.Load<SoundEffect>("Sounds/WAV/Music/8bitDetective");
 
             // this will create the space for the sound effect to play - this will allow me manipulate the sound i.e. volume, pause, play)
             //background variable is for the background music - this will allow a longer sound, which continues to play throughout the entire game
